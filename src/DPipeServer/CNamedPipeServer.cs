@@ -13,7 +13,6 @@ namespace DPipeServer
         private readonly CCommandProc CmdProc;
         private volatile bool Running = false;
         private NamedPipeServerStream Pipe;
-        private Thread ServerThread;
 
         public CNamedPipeServer(CCommandProc cmdProc)
         {
@@ -25,38 +24,43 @@ namespace DPipeServer
             // The pipe name is the last part of a path like \\.\pipe\FrontPanel.
             string name = pipePath.Substring(pipePath.LastIndexOf('\\') + 1);
             Running = true;
-            ServerThread = new Thread(delegate() { Serve(name); });
-            ServerThread.IsBackground = true;
-            ServerThread.Start();
+            Thread serverThread = new Thread(delegate() { Serve(name); });
+            serverThread.IsBackground = true;
+            serverThread.Start();
         }
 
         private void Serve(string name)
         {
-            while (Running)
+            try
             {
-                try
+                using (Pipe = new NamedPipeServerStream(name, PipeDirection.InOut))
                 {
-                    using (Pipe = new NamedPipeServerStream(name, PipeDirection.InOut))
+                    while (Running)
                     {
                         Pipe.WaitForConnection();
-                        StreamReader reader = new StreamReader(Pipe);
-                        StreamWriter writer = new StreamWriter(Pipe);
-                        string cmd;
-                        while (Running && ((cmd = reader.ReadLine()) != null))
+                        try
                         {
-                            writer.WriteLine(CmdProc.ProcessCommand(cmd));
-                            writer.Flush();
+                            StreamReader reader = new StreamReader(Pipe);
+                            StreamWriter writer = new StreamWriter(Pipe);
+                            string cmd;
+                            while (Running && ((cmd = reader.ReadLine()) != null))
+                            {
+                                writer.WriteLine(CmdProc.ProcessCommand(cmd));
+                                writer.Flush();
+                            }
                         }
+                        catch (IOException)
+                        {
+                            // The client went away.
+                        }
+                        // Ready for the next client.
+                        Pipe.Disconnect();
                     }
                 }
-                catch (IOException)
-                {
-                    // The client went away; wait for the next one.
-                }
-                catch (System.ObjectDisposedException)
-                {
-                    // Shutdown closed the pipe.
-                }
+            }
+            catch (System.ObjectDisposedException)
+            {
+                // Shutdown closed the pipe.
             }
         }
 
