@@ -1,5 +1,4 @@
 using System;
-using FrontPanelInterface;
 using Xunit;
 using static ScanKeys.Tests.Ui;
 using static ScanKeys.Win32;

@@ -1,6 +1,5 @@
 using System;
 using System.IO.Pipes;
-using FrontPanelInterface;
 using Xunit;
 using static ScanKeys.Tests.Ui;
 using static ScanKeys.Win32;
