@@ -665,6 +665,17 @@ namespace ScanKeys
                 {
                     // ignored..
                 }
+                catch (Exception e) when (e is System.IO.IOException || e is InvalidOperationException)
+                {
+                    // The port failed or went away, so every further read would throw at once.
+                    // The reader stops and counts the failure, unless it is being shut down.
+                    if (ReadContinue)
+                    {
+                        ErrorCount++;
+                        Console.WriteLine("Read: " + e.Message);
+                    }
+                    break;
+                }
                 catch // Handle all other exceptions
                 {
                     // Ignore..
@@ -780,13 +791,13 @@ namespace ScanKeys
             if (FrontPanel.ComPort.IsOpen)
             {
                 CloseSerialPort();
-                btnCommOpenCLose.Text = "Close";
+                btnCommOpenCLose.Text = FrontPanel.ComPort.IsOpen ? "Close" : "Open";
             }
             else
             {
                 PortName = cbPortSelect.Text;
                 OpenSerialPort(PortName);
-                btnCommOpenCLose.Text = "Open";
+                btnCommOpenCLose.Text = FrontPanel.ComPort.IsOpen ? "Close" : "Open";
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO.Pipes;
+using System.Threading;
 using Xunit;
 using static ScanKeys.Tests.Ui;
 using static ScanKeys.Win32;
@@ -20,6 +21,18 @@ namespace ScanKeys.Tests
             // The reader thread hands a line written to PANEL to the form.
             PanelWrite("KD:30\r");
             Assert.True(Eventually(f => Array.IndexOf(Log(), "KD:30 0182") >= 0));
+        }
+
+        [Fact]
+        public void AFailedPortStopsTheReaderAndCountsOneError()
+        {
+            int before = Get(f => KeyScannerUI.ErrorCount);
+            KeyScannerUI.FrontPanel.ComPort.BaseStream.Close();
+            Thread.Sleep(1500);
+
+            Assert.Equal(before + 1, KeyScannerUI.ErrorCount);
+            Assert.True(Eventually(f => Find(f, "lblErrCount").Text == (before + 1).ToString()));
+            Run(f => f.Close());
         }
 
         [Fact]
