@@ -574,20 +574,21 @@ namespace FrontPanelInterface
         {
             int msgProcessed = 0;
 
-            // The shortest accepted form is six characters, like "L 00FF", which gives 255. All
-            // four digits must be hex before parsing, so the value stays within 0..0xFFFF.
+            // The shortest accepted form is six characters, like "L 00FF", which gives 255. A 'V'
+            // panel's line of ten characters or more, like "L 00000012", carries eight digits.
+            // All digits must be hex before parsing.
             if (msg.Length > 5)
             {
                 int i = 0;
                 char ledChar = msg[i++]; // should be 'L'
                 char space = msg[i++];   // should be a ' '
-                string hexbyte = msg.Substring(i, 4);
-                // 4 hex digits
+                string hexbyte = msg.Substring(i, ((KeyState.Panel == 'V') && (msg.Length > 9)) ? 8 : 4);
+                // 4 hex digits, or 8 on a 'V' panel
                 
                 if ((ledChar == 'L') && (space == ' '))
                 {
                     int x = 0;
-                    for (i = 0; i < 4; i++)
+                    for (i = 0; i < hexbyte.Length; i++)
                     {
                         if (!Uri.IsHexDigit(hexbyte[i]))
                         {

@@ -63,7 +63,8 @@ namespace ScanKeys.Tests
             Assert.Equal(new[] { Post(Client, WM_KEYDOWN, 0x44c, 0x12) }, posts);
 
             Panel(": OK 31615-03");
-            Assert.Equal("\rL 00000012\r", Sent(() => Send(SWI_SETLEDS, 0, 0x12)));
+            Assert.Equal("\rL 00000012\r", Sent(() => posts = Posts(() => Send(SWI_SETLEDS, 0, 0x12))));
+            Assert.Equal(new[] { Post(Client, WM_KEYDOWN, 0x44c, 0x12) }, posts);
         }
 
         [Fact]
