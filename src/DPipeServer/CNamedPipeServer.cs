@@ -53,6 +53,11 @@ namespace DPipeServer
                         {
                             // The client went away.
                         }
+                        catch (System.InvalidOperationException)
+                        {
+                            // The serial port is closed, so the command could not be sent. The
+                            // client is dropped without an answer.
+                        }
                         // Ready for the next client.
                         Pipe.Disconnect();
                     }

@@ -38,5 +38,15 @@ namespace ScanKeys.Tests
             Assert.Equal("\rL 0012\r\rX\r", sent);
             Assert.Equal(new[] { Post(0x1234, Win32.WM_KEYDOWN, 0x44c, 0x12) }, posts);
         }
+
+        [Fact]
+        public void ACommandWhileThePortIsClosedDropsTheClientAndTheServerGoesOn()
+        {
+            Click("btnCommOpenCLose");
+            Assert.Null(Ask("L 0012"));
+
+            Send(Win32.SWI_COMPORT, 2, 0);
+            Assert.Equal("7", Ask("X"));
+        }
     }
 }
