@@ -271,16 +271,16 @@ namespace FrontPanelInterface
             string sMsg = MapMessage(msg);
             // The log text is written before posting, so it shows the attempt even if the post
             // fails.
-            KeyScannerUI.LastPostedMessage = String.Format("0x{0:X8} {1} 0x{2:X8} 0x{3:X8}",((IntPtr)KeyScannerUI.ClientApp).ToInt32(),sMsg,wp.ToInt32(),lp.ToInt32());
+            KeyScannerUI.LastPostedMessage = String.Format("0x{0:X8} {1} 0x{2:X8} 0x{3:X8}",KeyScannerUI.ClientApp.ToInt32(),sMsg,wp.ToInt32(),lp.ToInt32());
             Win32.PostMessage(KeyScannerUI.ClientApp, msg, wp, lp);
         }
         public void PostAndShowBroadCast(UInt32 msg, IntPtr wp, IntPtr lp)
         {
             string sMsg = MapMessage(msg);
-            KeyScannerUI.LastPostedMessage = String.Format("0x{0:X8} {1} 0x{2:X8} 0x{3:X8} Broadcast", ((IntPtr)KeyScannerUI.ClientApp).ToInt32(), sMsg, wp.ToInt32(), lp.ToInt32());
-            // 0xffff is the Win32 broadcast handle, so every top-level window receives this
-            // message. The logged handle is still the client's, not the broadcast target.
-            Win32.PostMessage((IntPtr)0xffff,msg,wp,lp);
+            KeyScannerUI.LastPostedMessage = String.Format("0x{0:X8} {1} 0x{2:X8} 0x{3:X8} Broadcast", KeyScannerUI.ClientApp.ToInt32(), sMsg, wp.ToInt32(), lp.ToInt32());
+            // HWND_BROADCAST is the Win32 broadcast handle, so every top-level window receives
+            // this message. The logged handle is still the client's, not the broadcast target.
+            Win32.PostMessage(Win32.HWND_BROADCAST,msg,wp,lp);
         }
 
         public void SendKeyToClient(sKeyState k)
@@ -337,28 +337,28 @@ namespace FrontPanelInterface
             // A zero in the maps means no key sits at that position. It is replaced by 179 so the
             // client still gets a key code. A panel of 'R' reaches this point with wParam still
             // zero, because no map is chosen for it above, so its keys always fall back to 179.
-            if ((IntPtr)wParam == (IntPtr)0)
+            if (wParam == (IntPtr)0)
             {
                 KeyScannerUI.LastWParam = "Unsupported Row/Column combination detected. Row:" + k.row.ToString() + " Col:" + k.col.ToString();
                 wParam = (IntPtr)179;
             }
             else
-                KeyScannerUI.LastWParam = String.Format("{0:D4}",((IntPtr)wParam).ToInt32());
+                KeyScannerUI.LastWParam = String.Format("{0:D4}",wParam.ToInt32());
 
 
             // After the substitution above wParam is never zero here, so the beep depends only on
             // key-down and the beep setting. Each beep sends CR, 'B', CR at 10 ms per byte.
-            if ((msg == Win32.WM_KEYDOWN) && ((((IntPtr)wParam).ToInt32() != 0) && KeyScannerUI.IsBeepEnabled()))
+            if ((msg == Win32.WM_KEYDOWN) && ((wParam.ToInt32() != 0) && KeyScannerUI.IsBeepEnabled()))
             {
                 WriteCommandLine("B");
             }
 
-            if (((IntPtr)KeyScannerUI.ClientApp).ToInt32() != 0)
+            if (KeyScannerUI.ClientApp.ToInt32() != 0)
             {
                 // Key code 333 on key-down signals the mode-key event, but only for a client of
                 // class CLASS_CURRENT. The event is manual-reset, so it stays signalled until
                 // something resets it.
-                if ((msg == Win32.WM_KEYDOWN) && (((IntPtr)wParam).ToInt32() == 333) && (KeyScannerUI.ClientAppType == (IntPtr)Win32.CLASS_CURRENT))
+                if ((msg == Win32.WM_KEYDOWN) && (wParam.ToInt32() == 333) && (KeyScannerUI.ClientAppType == (IntPtr)Win32.CLASS_CURRENT))
                 {
                     m_ModeKeyStateEvent.Set();
                 }
@@ -384,7 +384,7 @@ namespace FrontPanelInterface
             msg = Win32.WM_KEYDOWN;
             msgBC = Win32.SWI_GETDIGITALIN;
 
-            if (((IntPtr)KeyScannerUI.ClientApp).ToInt32() != 0)
+            if (KeyScannerUI.ClientApp.ToInt32() != 0)
             {
                 // The wParam carries the DI marker code and the lParam carries the 8-bit input
                 // value.
@@ -401,7 +401,7 @@ namespace FrontPanelInterface
             msg = Win32.WM_KEYDOWN;
             msgBC = Win32.WM_KEYDOWN;
 
-            if (((IntPtr)KeyScannerUI.ClientApp).ToInt32() != 0)
+            if (KeyScannerUI.ClientApp.ToInt32() != 0)
             {
                 PostAndShow(msg, (IntPtr)VK_DO, (IntPtr)dout.val);
             }
@@ -417,7 +417,7 @@ namespace FrontPanelInterface
             msg = Win32.WM_KEYDOWN;
             msgBC = Win32.WM_KEYDOWN;
 
-            if (((IntPtr)KeyScannerUI.ClientApp).ToInt32() != 0)
+            if (KeyScannerUI.ClientApp.ToInt32() != 0)
             {
                 PostAndShow(msg, (IntPtr)VK_LED, (IntPtr)ledstate.val);
             }
