@@ -264,7 +264,7 @@ namespace ScanKeys
             this.btnCommOpenCLose.TabIndex = 15;
             this.btnCommOpenCLose.Text = "Open";
             this.btnCommOpenCLose.UseVisualStyleBackColor = true;
-            this.btnCommOpenCLose.Click += new System.EventHandler(this.button1_Click);
+            this.btnCommOpenCLose.Click += new System.EventHandler(this.btnCommOpenCLose_Click);
             // 
             // label5
             // 
@@ -363,7 +363,7 @@ namespace ScanKeys
             this.Name = "KeyScannerUI";
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Panel Scanner v1.0.8";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.KeyScannerUI_FormClosing);
             this.Load += new System.EventHandler(this.KeyScannerUI_Load);
             this.Shown += new System.EventHandler(this.KeyScannerUI_Shown);
             this.groupBox1.ResumeLayout(false);

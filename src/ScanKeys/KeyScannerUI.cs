@@ -97,7 +97,7 @@ namespace ScanKeys
         //
         // form closed
         //
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void KeyScannerUI_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Stop reading from the port. Don't want to get this called when 
             // the form is being closed.
@@ -244,11 +244,11 @@ namespace ScanKeys
                 // This is executing within the scope of the owning thread...
                 LastPostedMessage = "NO MSG POSTED";     // Assume no messages were posted
                 LastWParam = " ";
-                int index = FrontPanel.ProcessPanelMessages(msg);
+                int msgProcessed = FrontPanel.ProcessPanelMessages(msg);
 
                 // A return of 0 means the parser posted nothing for this line. Each such line adds
                 // one to ErrorCount.
-                if (index == 0)  // No message was posted? Output indication
+                if (msgProcessed == 0)  // No message was posted? Output indication
                 {
                     LastWParam = "NO MESSAGE POSTED";  // No msg posted - test indicates no msg posted
                     ErrorCount++;
@@ -786,7 +786,7 @@ namespace ScanKeys
         {
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnCommOpenCLose_Click(object sender, EventArgs e)
         {
             if (FrontPanel.ComPort.IsOpen)
             {
