@@ -538,8 +538,6 @@ namespace FrontPanelInterface
                 char direction = msg[i++]; // ('I' or 'O')
                 char space = msg[i++]; // ' '
                 string hexbyte = msg.Substring(i,2);
-                char cr = msg[i++];
-                char nl = msg[i];
 
                 if (msgType == 'D') // is a digital I/O message
                 {
@@ -582,23 +580,23 @@ namespace FrontPanelInterface
                 int i = 0;
                 char ledChar = msg[i++]; // should be 'L'
                 char space = msg[i++];   // should be a ' '
-                string hexbyte = msg.Substring(i, ((KeyState.Panel == 'V') && (msg.Length > 9)) ? 8 : 4);
+                string hexdigits = msg.Substring(i, ((KeyState.Panel == 'V') && (msg.Length > 9)) ? 8 : 4);
                 // 4 hex digits, or 8 on a 'V' panel
                 
                 if ((ledChar == 'L') && (space == ' '))
                 {
-                    int x = 0;
-                    for (i = 0; i < hexbyte.Length; i++)
+                    int nonHex = 0;
+                    for (i = 0; i < hexdigits.Length; i++)
                     {
-                        if (!Uri.IsHexDigit(hexbyte[i]))
+                        if (!Uri.IsHexDigit(hexdigits[i]))
                         {
-                            x = 1;
+                            nonHex = 1;
                             break;
                         }
                     }
-                    if (x == 0)
+                    if (nonHex == 0)
                     {
-                        int hexval = Int32.Parse(hexbyte, NumberStyles.HexNumber);
+                        int hexval = Int32.Parse(hexdigits, NumberStyles.HexNumber);
                         // The changed flag is not set here. The dispatcher forwards the value
                         // whenever the return value is 1.
                         LEDState.val = hexval;
