@@ -791,13 +791,11 @@ namespace ScanKeys
             if (FrontPanel.ComPort.IsOpen)
             {
                 CloseSerialPort();
-                btnCommOpenCLose.Text = FrontPanel.ComPort.IsOpen ? "Close" : "Open";
             }
             else
             {
                 PortName = cbPortSelect.Text;
                 OpenSerialPort(PortName);
-                btnCommOpenCLose.Text = FrontPanel.ComPort.IsOpen ? "Close" : "Open";
             }
         }
 
